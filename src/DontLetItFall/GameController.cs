@@ -134,10 +134,10 @@ namespace DorreMex.DontLetItFall
             // Sound init
             m_SoundManager = GetComponent<SoundManager>();
             m_SoundManager.Initialize();
-            bool needToWarnSoundIssue;
-            // Only the sound-issue flag is used; it is passed to the UI so it can warn the player.
-            m_SoundManager.LoadSoundProfile(out bool unused, out needToWarnSoundIssue);
-            m_UIBehaviour.Initialize(m_PlayerProfile.HasCompletedTutorial(), needToWarnSoundIssue, m_PlayerProfile.SoftCurrency);
+            bool soundEnabled;
+            // Only the saved sound setting is used; the UI shows it on the sound button.
+            m_SoundManager.LoadSoundProfile(out bool unused, out soundEnabled);
+            m_UIBehaviour.Initialize(m_PlayerProfile.HasCompletedTutorial(), soundEnabled, m_PlayerProfile.SoftCurrency);
 
             // Rules start paused so nothing falls before the first swipe calls StartGame.
             PauseRules();
@@ -381,9 +381,9 @@ namespace DorreMex.DontLetItFall
                     m_NativeHelper.AskRate();
                 }
 
-                // GamesPlayed is compared to 0 here even though GamePlayed was called at start;
-                // this branch runs only if that count stays 0 for the first game.
-                if (m_PlayerProfile.GamesPlayed == 0) // i.e. 1st game ever
+                // GamePlayed already counted this game at start, so the first game ever has a
+                // count of 1.
+                if (m_PlayerProfile.GamesPlayed == 1) // i.e. 1st game ever
                 {
                     // Show banner in case of first fame ever as it has been kept hidden in tutorial game
                     m_AdManager.ShowAd(AdManager.AdType.Banner, "default");

@@ -47,6 +47,16 @@ namespace DorreMex.DontLetItFall
 
         }
 
+        /// <summary>
+        /// Creates the profile before the scene loads; the base constructor makes it the instance
+        /// every script reads.
+        /// </summary>
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+        private static void CreateProfile()
+        {
+            new PlayerProfile();
+        }
+
         public static PlayerProfile GetInstance()
         {
             return (PlayerProfile)DorreMex.Framework.Save.BasePlayerProfile.Instance;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DorreMex.Framework.PatternsAndStructures;
 using DorreMex.Framework.GUITools;
 using DorreMex.Framework.Math;
-using DorreMex.Framework.NativeTools.Store;
 
 namespace DorreMex.DontLetItFall
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DorreMex.Framework.PatternsAndStructures;
 using DorreMex.Framework.NativeTools.Ads;
-using DorreMex.Framework.NativeTools.Store;
 using DorreMex.Framework.Analytics;
 
 namespace DorreMex.DontLetItFall
