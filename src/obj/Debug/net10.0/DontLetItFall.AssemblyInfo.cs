@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("DontLetItFall")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+2916729f0e2b07bffd9808112dc3c944aa444272")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+35b37a43732435560ac34585e130e177ab798dfa")]
 [assembly: System.Reflection.AssemblyProductAttribute("DontLetItFall")]
 [assembly: System.Reflection.AssemblyTitleAttribute("DontLetItFall")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
