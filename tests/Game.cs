@@ -58,6 +58,63 @@ namespace DorreMex.Tests
 
         protected PlayerProfile Profile => PlayerProfile.GetInstance();
 
+        protected bool Active(string screen) => Scene.Screens[screen].activeInHierarchy;
+
+        protected string Score => Find("Score").GetComponent<UnityEngine.UI.Text>().text;
+
+        /// <summary>The side of the ball the next swipe sorts.</summary>
+        protected Sides WaitingSide() => Scene.SpawnZone.GetFirstObject().CompareTag("LeftZone") ? Sides.Left : Sides.Right;
+
+        protected static Sides Other(Sides side) => side == Sides.Left ? Sides.Right : Sides.Left;
+
+        /// <summary>Swipes the lobby's first ball its way, which starts a round.</summary>
+        protected void StartRound()
+        {
+            Player.Swipe(WaitingSide());
+            Player.Wait(0.1f);
+        }
+
+        /// <summary>Runs the game until a ball waits to be sorted.</summary>
+        protected void WaitForBall()
+        {
+            for (int i = 0; i < 40; i++)
+            {
+                try
+                {
+                    Scene.SpawnZone.GetFirstObject();
+                    return;
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    Player.Wait(0.1f);
+                }
+            }
+        }
+
+        protected int BallsInPlay()
+        {
+            int count = 0;
+            foreach (Transform ball in Find("BallPool").transform)
+            {
+                count += ball.gameObject.activeSelf ? 1 : 0;
+            }
+            return count;
+        }
+
+        /// <summary>Lets a ball spawn, then swipes it to its side.</summary>
+        protected void SortNext()
+        {
+            WaitForBall();
+            Player.Swipe(WaitingSide());
+            Player.Wait(0.4f);
+        }
+
+        /// <summary>Lets the next ball fall into the death zone and the game-over screen show.</summary>
+        protected void LoseRound()
+        {
+            Player.Wait(4f);
+        }
+
         protected GameObject Find(string name)
         {
             foreach (GameObject g in Host.AllObjects)
