@@ -94,6 +94,11 @@ namespace Heyzap
 
         public static bool Showing { get; private set; }
 
+        static HZBannerAd()
+        {
+            Host.ServiceReset += () => Showing = false;
+        }
+
         public static void SetDisplayListener(HZAdType.AdDisplayListener listener) => s_Ad.m_Listener = listener;
 
         public static void ShowWithOptions(HZBannerShowOptions options)
