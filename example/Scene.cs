@@ -40,6 +40,7 @@ namespace DorreMex.DontLetItFall.Example
         public WheelCanvasBehaviour Wheel;
 
         private Transform m_Prefabs;
+        private TabWidget m_Tabs;
         private Sprite m_Sprite;
         private SVGAsset m_Graphic;
 
@@ -507,7 +508,7 @@ namespace DorreMex.DontLetItFall.Example
             UISingleAnimationComponent doubleStarsAnimation = doubleStars.gameObject.AddComponent<UISingleAnimationComponent>();
 
             GameObject tabs = Node("Tabs", canvas.transform, 0, 6);
-            TabWidget tabWidget = tabs.AddComponent<TabWidget>();
+            TabWidget tabWidget = m_Tabs = tabs.AddComponent<TabWidget>();
             tabWidget.m_Layout = layout;
             tabWidget.m_DoubleStarsButtonAnimation = doubleStarsAnimation;
             tabWidget.m_CustoCanvas = custo;
@@ -770,6 +771,11 @@ namespace DorreMex.DontLetItFall.Example
                         e.AddPersistentListener<bool>(from.Value.SetActive, false);
                         e.AddPersistentListener<bool>(to.Value.SetActive, true);
                         e.AddPersistentListener(to.Key == "Home" || to.Key == "GameOver" ? (UnityAction)Game.UnpauseControls : Game.PauseControls);
+                        if (to.Key == "Custo")
+                        {
+                            e.AddPersistentListener(Custo.RefreshDoubleStars);
+                            e.AddPersistentListener(m_Tabs.ShowCurrentTab);
+                        }
                     }
                 }
             }
