@@ -214,7 +214,7 @@ namespace DorreMex.Tests
         }
 
         [Fact]
-        public void StarsComeEverySixToTwentyOneSpawns()
+        public void StarsComeEveryFiveToTwentySpawns()
         {
             LaunchReturning();
 
@@ -225,7 +225,7 @@ namespace DorreMex.Tests
                 {
                     spawns++;
                 }
-                Assert.InRange(spawns, star == 0 ? 1 : 6, 21);
+                Assert.InRange(spawns, star == 0 ? 1 : 5, star == 0 ? 21 : 20);
             }
         }
     }
