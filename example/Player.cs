@@ -108,7 +108,7 @@ namespace DorreMex.DontLetItFall.Example
             string[] popup = AndroidPrimitive.OpenPopup;
             if (popup != null)
             {
-                text.AppendLine("popup: " + popup[0] + " " + string.Join(" ", popup.Skip(1).Select((b, i) => "[" + i + "] " + b)));
+                text.AppendLine("popup: " + popup[0] + ": " + popup[1] + " " + string.Join(" ", popup.Skip(2).Select((b, i) => "[" + i + "] " + b)));
             }
             return text.ToString();
         }

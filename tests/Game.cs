@@ -115,13 +115,20 @@ namespace DorreMex.Tests
             Player.Wait(4f);
         }
 
-        protected GameObject Find(string name)
+        /// <summary>The first object of that name, or "name/child/..." below it.</summary>
+        protected GameObject Find(string path)
         {
+            string[] names = path.Split('/');
             foreach (GameObject g in Host.AllObjects)
             {
-                if (g.name == name)
+                if (g.name == names[0])
                 {
-                    return g;
+                    Transform t = g.transform;
+                    for (int i = 1; i < names.Length && t != null; i++)
+                    {
+                        t = t.Find(names[i]);
+                    }
+                    return t != null ? t.gameObject : null;
                 }
             }
             return null;

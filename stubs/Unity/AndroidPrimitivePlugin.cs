@@ -33,14 +33,14 @@ namespace com.dorremex.androidprimitive
         public SocialSharingFeature SocialSharing() => m_SocialSharing;
         public LocalNotificationsFeature LocalNotifications() => m_LocalNotifications;
 
-        /// <summary>The open dialog's title and buttons, or null when none is open.</summary>
+        /// <summary>The open dialog's title, message and buttons, or null when none is open.</summary>
         public static string[] OpenPopup => s_Instance?.m_Popups.m_Open;
 
         /// <summary>The player presses a button of the open dialog.</summary>
         public static bool StandIn_PressPopupButton(int index)
         {
             string[] open = OpenPopup;
-            if (open == null || index < 0 || index >= open.Length - 1)
+            if (open == null || index < 0 || index >= open.Length - 2)
             {
                 return false;
             }
@@ -64,7 +64,7 @@ namespace com.dorremex.androidprimitive
                 {
                     Console.WriteLine("  [" + i + "] " + buttons[i]);
                 }
-                List<string> open = new List<string> { title };
+                List<string> open = new List<string> { title, message };
                 open.AddRange(buttons);
                 m_Open = open.ToArray();
             }

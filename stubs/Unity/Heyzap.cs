@@ -67,6 +67,12 @@ namespace Heyzap
             });
         }
 
+        /// <summary>The viewer taps the ad.</summary>
+        internal void Click(string tag)
+        {
+            Report(tag, "click");
+        }
+
         internal void Fetch(string tag)
         {
             Host.Later(() =>
@@ -111,6 +117,12 @@ namespace Heyzap
         public static void Hide()
         {
             Showing = false;
+        }
+
+        /// <summary>Test only: the player taps the banner.</summary>
+        public static void StandIn_Click()
+        {
+            s_Ad.Click("default");
         }
 
         public static void Destroy()
