@@ -162,7 +162,7 @@ namespace DorreMex.DontLetItFall
                     appID = c_PlayStoreAppID;
 
                     popupsInstance.ShowRatePopup(appID, manager.Localize(c_RateTitleID), manager.Localize(c_RateContentID), manager.Localize(c_RateYes)
-                        , RatedCallback, manager.Localize(c_RateNever), LaterCallback, manager.Localize(c_RateLater), NotRatedCallback);
+                        , RatedCallback, manager.Localize(c_RateNever), NotRatedCallback, manager.Localize(c_RateLater), LaterCallback);
                 }
             }
         }
