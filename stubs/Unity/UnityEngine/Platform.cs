@@ -20,6 +20,11 @@ namespace UnityEngine.Analytics
         /// <summary>Every event received, in order, with its values.</summary>
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Events = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+        static Analytics()
+        {
+            StandIn.Host.ServiceReset += () => Events.Clear();
+        }
+
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Dictionary<string, object> values = eventData != null ? new Dictionary<string, object>(eventData) : new Dictionary<string, object>();
