@@ -303,17 +303,14 @@ namespace DorreMex.Framework.Math
 		}
 
 
-		// Trace de la matrice (somme de ses élements)
+		// Trace de la matrice (somme de sa diagonale)
 		public float Trace()
 		{
 			float sum = 0;
 
-			for (int i = 0; i < m_RowCount; i++)
+			for (int i = 0; i < m_RowCount && i < m_ColumnCount; i++)
 			{
-				for (int j = 0; j < m_ColumnCount; j++)
-				{
-					sum += m_MatrixValues[i, j];
-				}
+				sum += m_MatrixValues[i, i];
 			}
 
 			return sum;
