@@ -84,8 +84,8 @@ namespace DorreMex.Tests
             Assert.True(Find("NewEnvironmentUnlocked").activeInHierarchy);
         }
 
-        [Fact]
-        public void SaveMeResumesTheRoundWithItsScoreOnceARound()
+        /// <summary>Scores 25 and lets the next ball fall, which offers the save-me.</summary>
+        private void ReachSaveMe()
         {
             LaunchReturning();
             StartRound();
@@ -93,9 +93,14 @@ namespace DorreMex.Tests
             {
                 Scene.Game.Success();
             }
-
             Player.Wait(3f);
             Assert.True(Active("SaveMe"));
+        }
+
+        [Fact]
+        public void SaveMeResumesTheRoundWithItsScoreOnceARound()
+        {
+            ReachSaveMe();
             Assert.True(Player.Tap("SaveMeButton"));
             Player.Wait(1f);
             Assert.False(Active("SaveMe"));
@@ -110,19 +115,28 @@ namespace DorreMex.Tests
         [Fact]
         public void SaveMeTimesOutIntoGameOver()
         {
-            LaunchReturning();
-            StartRound();
-            for (int i = 0; i < 25; i++)
-            {
-                Scene.Game.Success();
-            }
-
+            ReachSaveMe();
             Player.Wait(3f);
             Assert.True(Active("SaveMe"));
-            Player.Wait(5f);
+            Assert.Equal("1", Find("TimerText").GetComponent<UnityEngine.UI.Text>().text);
+
+            Player.Wait(2f);
 
             Assert.False(Active("SaveMe"));
             Assert.True(Active("GameOver"));
+        }
+
+        [Fact]
+        public void DecliningSaveMeEndsTheRound()
+        {
+            ReachSaveMe();
+
+            Player.Tap("NoThanksButton");
+            Player.Wait(0.1f);
+
+            Assert.False(Active("SaveMe"));
+            Assert.True(Active("GameOver"));
+            Assert.Equal(26, Profile.BestScore);
         }
 
         [Fact]
