@@ -431,7 +431,7 @@ namespace DorreMex.DontLetItFall.Example
             sound.onClick.AddPersistentListener(states.Click);
             foreach (string state in new[] { "SoundOn", "SoundOff" })
             {
-                MultiStateButton.ButtonState buttonState = new MultiStateButton.ButtonState { m_Graphic = Node(state, sound.transform) };
+                MultiStateButton.ButtonState buttonState = new MultiStateButton.ButtonState { m_Graphic = Label(state, sound.transform, state == "SoundOn" ? "Sound on" : "Sound off", 0, 0).gameObject };
                 buttonState.m_Graphic.AddComponent<UISingleAnimationComponent>();
                 buttonState.m_OnEnter.AddPersistentListener(Game.GetComponent<SoundManager>().ToggleSound);
                 states.m_States.Add(buttonState);

@@ -38,8 +38,6 @@ namespace GooglePlayGames
             Host.ServiceReset += () => s_Instance = null;
         }
 
-        public static PlayGamesPlatform Instance => s_Instance;
-
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
             if (s_Instance == null)
@@ -56,7 +54,6 @@ namespace GooglePlayGames
         }
 
         public ILocalUser localUser => this;
-        public bool authenticated => m_Authenticated;
 
         public void Authenticate(Action<bool> callback)
         {

@@ -158,7 +158,6 @@ namespace UnityEngine.Purchasing
             return m_Products.FirstOrDefault(p => p.definition.id == id);
         }
 
-        public Product[] all => m_Products.ToArray();
     }
 
     public class PurchaseEventArgs

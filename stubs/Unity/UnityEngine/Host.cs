@@ -25,8 +25,6 @@ namespace UnityEngine.StandIn
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        public static int Frame => s_Frame;
-
         #region Scene
 
         /// <summary>
@@ -353,10 +351,6 @@ namespace UnityEngine.StandIn
                 {
                     ready = Time.time >= co.m_ResumeTime;
                 }
-                else if (co.m_Wait is Coroutine other)
-                {
-                    ready = other.m_Done;
-                }
                 else
                 {
                     ready = co.m_YieldFrame < s_Frame;
@@ -487,7 +481,7 @@ namespace UnityEngine.StandIn
                         continue;
                     }
                     bool serialized = field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
-                    if (!engineType && (!serialized || field.IsNotSerialized))
+                    if (!engineType && (!serialized || (field.Attributes & FieldAttributes.NotSerialized) != 0))
                     {
                         continue;
                     }

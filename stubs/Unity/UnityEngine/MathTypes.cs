@@ -85,7 +85,6 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return a + (b - a) * t;
         }
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -133,15 +132,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                float zAngle = (float)(System.Math.Atan2(2 * (w * z + x * y), 1 - 2 * (y * y + z * z)) * Mathf.Rad2Deg);
-                return new Vector3(0, 0, zAngle < 0 ? zAngle + 360 : zAngle);
-            }
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -176,7 +166,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
-        public static Color clear => new Color(0, 0, 0, 0);
         public override string ToString() => "RGBA(" + r.ToString("0.00") + ", " + g.ToString("0.00") + ", " + b.ToString("0.00") + ", " + a.ToString("0.00") + ")";
     }
 
@@ -208,7 +197,6 @@ namespace UnityEngine
             this.size = size;
         }
 
-        public Vector3 extents => size / 2;
     }
 
     [Serializable]
@@ -271,17 +259,14 @@ namespace UnityEngine
         public const float PI = (float)System.Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => (float)System.Math.Sin(f);
         public static float Cos(float f) => (float)System.Math.Cos(f);
         public static float Atan2(float y, float x) => (float)System.Math.Atan2(y, x);
         public static float Asin(float f) => (float)System.Math.Asin(f);
-        public static float Acos(float f) => (float)System.Math.Acos(f);
         public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
         public static float Abs(float f) => System.Math.Abs(f);
         public static int Abs(int i) => System.Math.Abs(i);
-        public static float Pow(float f, float p) => (float)System.Math.Pow(f, p);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
@@ -294,14 +279,11 @@ namespace UnityEngine
         public static int FloorToInt(float f) => (int)System.Math.Floor(f);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)System.Math.Round(f, MidpointRounding.ToEven);
-        public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static float Round(float f) => (float)System.Math.Round(f);
-        public static bool Approximately(float a, float b) => Abs(a - b) < 1e-6f * Max(1f, Max(Abs(a), Abs(b)));
     }
 
     public static class Random
     {
-        private static System.Random s_Random = new System.Random();
+        private static readonly System.Random s_Random = new System.Random();
 
         public static float value => (float)s_Random.NextDouble();
 
@@ -309,9 +291,5 @@ namespace UnityEngine
 
         public static int Range(int min, int max) => max > min ? s_Random.Next(min, max) : min;
 
-        public static void InitState(int seed)
-        {
-            s_Random = new System.Random(seed);
-        }
     }
 }

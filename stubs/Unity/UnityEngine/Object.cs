@@ -232,24 +232,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T found = GetComponent<T>();
-            if (found != null)
-            {
-                return found;
-            }
-            foreach (Transform child in m_Transform)
-            {
-                found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value || m_Destroyed)
@@ -349,15 +331,6 @@ namespace UnityEngine
             return m_GameObject.GetComponentInParent<T>();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return m_GameObject.GetComponentInChildren<T>();
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_GameObject.SendMessage(methodName, value);
-        }
     }
 
     public class Behaviour : Component
@@ -389,11 +362,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Host.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this);
         }
     }
 

@@ -47,9 +47,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
-        internal Vector2 Center => (Vector2)transform.position + offset;
+        internal Vector2 Center => transform.position;
     }
 
     public class BoxCollider2D : Collider2D

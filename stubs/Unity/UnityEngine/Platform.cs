@@ -40,7 +40,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
-        bool authenticated { get; }
     }
 
     public interface ISocialPlatform
@@ -59,7 +58,6 @@ namespace UnityEngine
         private class NoPlatform : ISocialPlatform, ILocalUser
         {
             public ILocalUser localUser => this;
-            public bool authenticated => false;
             public void Authenticate(Action<bool> callback) => StandIn.Host.Later(() => callback(false));
             public void ReportScore(long score, string board, Action<bool> callback) => StandIn.Host.Later(() => callback(false));
             public void ShowLeaderboardUI()

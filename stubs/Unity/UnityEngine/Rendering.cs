@@ -43,33 +43,21 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled = true;
-        public Material material;
-    }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Component
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
         public Bounds bounds { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             return new Sprite
             {
-                texture = texture,
-                rect = rect,
                 bounds = new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)),
                 name = texture != null ? texture.name : string.Empty
             };
@@ -171,7 +159,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         internal static readonly List<ParticleSystem> s_Playing = new List<ParticleSystem>();
-        private float m_Duration = 1f;
+        private readonly float m_Duration = 1f;
         private MinMaxGradient m_StartColor;
         private float m_Elapsed;
 
@@ -190,11 +178,6 @@ namespace UnityEngine
                 set { m_System.m_StartColor = value; }
             }
 
-            public float duration
-            {
-                get { return m_System.m_Duration; }
-                set { m_System.m_Duration = value; }
-            }
         }
 
         public MainModule main => new MainModule(this);
@@ -243,17 +226,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public float pitch = 1f;
         public bool mute;
 
         /// <summary>Every clip this source played, with its pitch, in order.</summary>
         public readonly List<KeyValuePair<AudioClip, float>> Played = new List<KeyValuePair<AudioClip, float>>();
-
-        public void Play()
-        {
-            PlayOneShot(clip);
-        }
 
         public void PlayOneShot(AudioClip c)
         {

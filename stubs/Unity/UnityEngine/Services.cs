@@ -14,16 +14,12 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
 
         internal static void Advance(float seconds)
         {
-            unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
             time += deltaTime;
-            realtimeSinceStartup += seconds;
         }
 
         internal static void Reset()
@@ -70,7 +66,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXPlayer = 1,
-        WindowsPlayer = 2,
         IPhonePlayer = 8,
         Android = 11
     }
@@ -157,7 +152,6 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void SetString(string key, string value) => Values[key] = "s" + value;
         public static void SetInt(string key, int value) => Values[key] = "i" + value;
-        public static void SetFloat(string key, float value) => Values[key] = "f" + value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         public static string GetString(string key, string defaultValue = "")
         {
@@ -167,16 +161,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out string v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out string v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static void Save()
@@ -228,14 +212,12 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 
     /// <summary>One finger and the back key; the host presses, moves and releases through the stand-in calls.</summary>
     public static class Input
     {
-        private static bool s_Held;
         private static bool s_Down;
         private static bool s_Up;
         private static bool s_Back;
@@ -244,14 +226,12 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button == 0 && s_Down;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_Up;
-        public static bool GetMouseButton(int button) => button == 0 && s_Held;
         public static bool GetKeyDown(KeyCode key) => key == KeyCode.Escape && s_Back;
 
         public static void StandIn_Press(Vector2 position)
         {
             mousePosition = position;
             s_Down = true;
-            s_Held = true;
         }
 
         public static void StandIn_Move(Vector2 position)
@@ -262,7 +242,6 @@ namespace UnityEngine
         public static void StandIn_Release()
         {
             s_Up = true;
-            s_Held = false;
         }
 
         public static void StandIn_Back()
@@ -280,7 +259,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            s_Held = false;
         }
     }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return m_Parent; }
-            set { SetParent(value); }
         }
 
         public int childCount => Children.Count;
@@ -69,11 +68,6 @@ namespace UnityEngine
                 m_Parent.Children.Remove(this);
                 m_Parent.Children.Insert(0, this);
             }
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_Parent != null ? m_Parent.Children.IndexOf(this) : 0;
         }
 
         public Transform Find(string childName)

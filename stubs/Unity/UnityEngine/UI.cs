@@ -33,8 +33,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { Target = call.Target, Method = call.Method, Arguments = new object[] { argument } });
         }
 
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-
         protected void InvokePersistent()
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
@@ -61,30 +59,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        private readonly List<UnityAction> m_Listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            m_Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Listeners.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent();
-            foreach (UnityAction call in m_Listeners.ToArray())
-            {
-                StandIn.Host.Guard(() => call());
-            }
         }
     }
 }
