@@ -481,7 +481,7 @@ namespace UnityEngine.StandIn
                         continue;
                     }
                     bool serialized = field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
-                    if (!engineType && (!serialized || (field.Attributes & FieldAttributes.NotSerialized) != 0))
+                    if (!engineType && (!serialized || field.IsDefined(typeof(NonSerializedAttribute), false)))
                     {
                         continue;
                     }
