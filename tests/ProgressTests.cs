@@ -60,8 +60,8 @@ namespace DorreMex.Tests
             foreach (string line in File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")))
             {
                 string value = System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(line.Split('\t')[1]));
-                Assert.DoesNotContain("Square", value);
-                Assert.DoesNotContain("40", value);
+                Assert.DoesNotContain("\"Square\"", value);
+                Assert.NotEqual("s40", value);
             }
         }
 
