@@ -97,6 +97,7 @@ namespace DorreMex.Tests
             Assert.True(Profile.AdsRemoved);
             Assert.False(HZBannerAd.Showing);
             Assert.Equal(0f, Scene.Panels.m_PanelZone.anchoredPosition.y);
+            Assert.Equal(12f, Scene.Custo.m_ScrollZone.sizeDelta.y);
             Assert.False(Find("NoAdsButton").activeSelf);
             Assert.Equal(0.5f, Find("NoAdsPack").GetComponent<CanvasGroup>().alpha);
         }

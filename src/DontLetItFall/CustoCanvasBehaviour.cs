@@ -118,7 +118,7 @@ namespace DorreMex.DontLetItFall
                     m_ScrollZone.sizeDelta = m_OriginalScrollZoneSize - new Vector2(0, m_AdDeadZone.sizeDelta.y);
                 break;
                 case "hidden":
-                    m_ScrollZone.sizeDelta = m_OriginalScrollZoneSize + new Vector2(0, m_AdDeadZone.sizeDelta.y);
+                    m_ScrollZone.sizeDelta = m_OriginalScrollZoneSize;
                 break;
             }
         }
