@@ -100,6 +100,7 @@ namespace DorreMex.DontLetItFall.Example
                     text.AppendLine("  ball " + g.tag + " at " + g.transform.position);
                 }
             }
+            text.AppendLine(m_Scene.Panels.m_PanelZone.anchoredPosition.y > 0 ? "panels: raised above the banner" : "panels: down");
             if (Time.timeScale < 1f)
             {
                 text.AppendLine("slow motion");
