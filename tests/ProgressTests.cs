@@ -57,12 +57,10 @@ namespace DorreMex.Tests
             Assert.True(Profile.HasCompletedTutorial());
             Assert.Equal(3, Profile.BannersSeenLifetime);
             Assert.True(Active("Home"));
-            foreach (string line in File.ReadAllLines(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")))
-            {
-                string value = System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(line.Split('\t')[1]));
-                Assert.DoesNotContain("\"Square\"", value);
-                Assert.NotEqual("s40", value);
-            }
+            string stored = File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
+            Assert.Contains("CurrentObjectSkin", stored);
+            Assert.DoesNotContain("Square", stored);
+            Assert.DoesNotContain("\"s40\"", stored);
         }
 
         [Fact]

@@ -1,11 +1,11 @@
 // Stand-in for Unity's engine services: Time, Debug (to the console), Application, Screen
-// (1080x1920), QualitySettings, PlayerPrefs (kept in a file under persistentDataPath, which the
+// (1080x1920), QualitySettings, PlayerPrefs (kept in a JSON file under persistentDataPath, which the
 // environment variable DLIF_DATA_PATH sets), Resources, Input (a touch screen and the back key, fed
 // by the host) and the attributes the scripts use.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -116,38 +116,27 @@ namespace UnityEngine
         public static int height => 1920;
     }
 
-    /// <summary>Key-value store written to PlayerPrefs.txt by Save and read back at the next start.</summary>
+    /// <summary>Key-value store written to PlayerPrefs.json by Save and read back at the next start.</summary>
     public static class PlayerPrefs
     {
         private static Dictionary<string, string> s_Values;
 
-        private static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+        private static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
+        /// <summary>Each value is kept with its type's letter in front: s for string, i for int.</summary>
         private static Dictionary<string, string> Values
         {
             get
             {
                 if (s_Values == null)
                 {
-                    s_Values = new Dictionary<string, string>();
-                    if (File.Exists(FilePath))
-                    {
-                        foreach (string line in File.ReadAllLines(FilePath))
-                        {
-                            int tab = line.IndexOf('\t');
-                            if (tab > 0)
-                            {
-                                s_Values[Decode(line.Substring(0, tab))] = Decode(line.Substring(tab + 1));
-                            }
-                        }
-                    }
+                    s_Values = File.Exists(FilePath)
+                        ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
+                        : new Dictionary<string, string>();
                 }
                 return s_Values;
             }
         }
-
-        private static string Encode(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s));
-        private static string Decode(string s) => Encoding.UTF8.GetString(Convert.FromBase64String(s));
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void SetString(string key, string value) => Values[key] = "s" + value;
@@ -165,12 +154,7 @@ namespace UnityEngine
 
         public static void Save()
         {
-            List<string> lines = new List<string>();
-            foreach (KeyValuePair<string, string> pair in Values)
-            {
-                lines.Add(Encode(pair.Key) + "\t" + Encode(pair.Value));
-            }
-            File.WriteAllLines(FilePath, lines);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values, new JsonSerializerOptions { WriteIndented = true }));
         }
 
         internal static void Reset()
