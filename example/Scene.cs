@@ -42,7 +42,6 @@ namespace DorreMex.DontLetItFall.Example
         private Transform m_Prefabs;
         private TabWidget m_Tabs;
         private Sprite m_Sprite;
-        private SVGAsset m_Graphic;
 
         #endregion
 
@@ -63,7 +62,6 @@ namespace DorreMex.DontLetItFall.Example
         {
             m_Prefabs = Root("Prefabs").transform;
             m_Sprite = Sprite.Create(new Texture2D(100, 100) { name = "Blank" }, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 100);
-            m_Graphic = Asset<SVGAsset>("Blank");
 
             // Camera
             GameObject cameraObject = Root("Main Camera");
