@@ -24,6 +24,7 @@ namespace DorreMex.Tests
             string folder = Path.Combine(Path.GetTempPath(), "dlif-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("DLIF_DATA_PATH", folder);
             Host.Unload();
+            Host.Errors.Clear();
         }
 
         /// <summary>

@@ -19,7 +19,10 @@ namespace UnityEngine.StandIn
         private static List<Action> s_Later = new List<Action>();
         private static int s_Frame;
 
-        /// <summary>Exceptions thrown by game code during messages and coroutines, logged as Unity does.</summary>
+        /// <summary>
+        /// Exceptions thrown by game code during messages, coroutines and UI events, logged as Unity
+        /// does; kept across unloads until the host clears them.
+        /// </summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
         /// <summary>Set by Application.Quit.</summary>
@@ -73,7 +76,6 @@ namespace UnityEngine.StandIn
             s_Coroutines.Clear();
             s_Later.Clear();
             s_Resources.Clear();
-            Errors.Clear();
             Physics2D.Reset();
             ParticleSystem.s_Playing.Clear();
             Time.Reset();

@@ -281,6 +281,8 @@ namespace UnityEngine
                 m_ActiveSelf = false;
                 Host.PropagateActivation(this, false);
             }
+            // Destroyed first, so nothing below wakes up when it is detached.
+            m_Destroyed = true;
             foreach (Transform child in m_Transform.Children.ToArray())
             {
                 child.gameObject.DestroyHierarchy();
@@ -290,7 +292,6 @@ namespace UnityEngine
             {
                 c.m_Destroyed = true;
             }
-            m_Destroyed = true;
             Host.Objects.Remove(this);
         }
     }
