@@ -379,7 +379,7 @@ namespace DorreMex.DontLetItFall.Example
 
             GameObject home = Node("Home", canvas.transform);
             lobby.m_HomeCanvas = home.AddComponent<Canvas>();
-            Label("Title", home.transform, "DON'T LET IT FALL", 0, 5);
+            Label("Title", home.transform, "SORT THE BALLS", 0, 5);
             Screens["Home"] = home;
 
             GameObject gameOver = Screen("GameOver", canvas.transform);
