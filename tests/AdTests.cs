@@ -1,7 +1,6 @@
 using com.dorremex.androidprimitive;
 using DorreMex.Framework.NativeTools.Ads;
 using Heyzap;
-using UnityEngine;
 using Xunit;
 
 namespace DorreMex.Tests

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using DorreMex.DontLetItFall;
-using DorreMex.Framework.Analytics;
-using DorreMex.Framework.Math;
 using UnityEngine;
 using Xunit;
 
@@ -183,12 +180,18 @@ namespace DorreMex.Tests
             Assert.Equal(1.5f, GameRules.InitialGravity);
         }
 
-        [Fact]
-        public void PatternSpawnsItsBallsInQuickSuccession()
+        /// <summary>Starts a round and sorts the ball that spawns with it.</summary>
+        private void PlayOneBall()
         {
             LaunchReturning();
             StartRound();
             SortNext();
+        }
+
+        [Fact]
+        public void PatternSpawnsItsBallsInQuickSuccession()
+        {
+            PlayOneBall();
 
             Scene.SpawnZone.ShootPattern(0.3f, 3);
             Player.Wait(1.7f);
@@ -202,9 +205,7 @@ namespace DorreMex.Tests
         [Fact]
         public void SkipLeavesThatManyIntervalsWithoutABall()
         {
-            LaunchReturning();
-            StartRound();
-            SortNext();
+            PlayOneBall();
 
             Scene.SpawnZone.SkipSpawn(2);
             Player.Wait(3.6f);
@@ -217,9 +218,7 @@ namespace DorreMex.Tests
         [Fact]
         public void ColumnChangeMovesTheDropPointOffCentre()
         {
-            LaunchReturning();
-            StartRound();
-            SortNext();
+            PlayOneBall();
 
             Scene.SpawnZone.AddGameAlterer(LevelDesignElementType.ChangeX, LDE_ChangeX.ChangeXMode.UntilNextChange);
             WaitForBall();

@@ -1,4 +1,3 @@
-using DorreMex.DontLetItFall;
 using SVGImporter;
 using UnityEngine;
 using Xunit;

@@ -1,7 +1,6 @@
 // Stand-in for Unity's value types and math helpers: Vector2, Vector3, Quaternion, Color, Rect,
 // Bounds, Keyframe, AnimationCurve, Mathf and Random, with Unity's formulas.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
