@@ -713,7 +713,9 @@ namespace DorreMex.DontLetItFall.Example
             over.AddPersistentListener<bool>(score.SetActive, false);
             over.AddPersistentListener<bool>(Screens["Home"].SetActive, false);
             over.AddPersistentListener<bool>(gameOver.SetActive, true);
-            over.AddPersistentListener<bool>(lobby.gameObject.SetActive, true);
+            UnityEvent shown = Event("GameOver", 0.1f);
+            shown.AddPersistentListener<bool>(lobby.gameObject.SetActive, true);
+            shown.AddPersistentListener(lobby.InitializeNewEnvironmentLock);
             UnityEvent ready = Event("GameOver", 0.5f);
             ready.AddPersistentListener(lobby.ShowNewEnvironmentUnlocked);
             ready.AddPersistentListener(lobby.PreparePolaroid);
@@ -769,6 +771,10 @@ namespace DorreMex.DontLetItFall.Example
                         e.AddPersistentListener<bool>(from.Value.SetActive, false);
                         e.AddPersistentListener<bool>(to.Value.SetActive, true);
                         e.AddPersistentListener(to.Key == "Home" || to.Key == "GameOver" ? (UnityAction)Game.UnpauseControls : Game.PauseControls);
+                        if (to.Key == "Home" || to.Key == "GameOver")
+                        {
+                            e.AddPersistentListener(lobby.InitializeNewEnvironmentLock);
+                        }
                         if (to.Key == "Custo")
                         {
                             e.AddPersistentListener(Custo.RefreshDoubleStars);

@@ -64,7 +64,11 @@ namespace DorreMex.Tests
             Assert.Equal("x2", Find("StarCount").GetComponent<UnityEngine.UI.Text>().text);
 
             LoseRound();
-            Saved(p => Assert.Equal(2, p.SoftCurrency));
+            Saved(p =>
+            {
+                Assert.Equal(2, p.SoftCurrency);
+                Assert.Equal(2, p.SoftCurrencyLifetime);
+            });
         }
 
         [Fact]
@@ -79,6 +83,8 @@ namespace DorreMex.Tests
             Assert.True(Profile.HasUnlockedEnvironmentSkin("Waves"));
             Assert.True(Profile.IsNewEnvironmentSkin("Waves"));
             Assert.True(Find("NewEnvironmentUnlocked").activeInHierarchy);
+            Assert.True(Find("NewEnvironmentLock").activeInHierarchy);
+            Assert.True(Find("ShopButton").GetComponent<Animator>().enabled);
         }
 
         /// <summary>Scores 25 and lets the next ball fall, which offers the save-me.</summary>
@@ -129,7 +135,7 @@ namespace DorreMex.Tests
             ReachSaveMe();
 
             Player.Tap("NoThanksButton");
-            Player.Wait(0.1f);
+            Player.Wait(0.2f);
 
             Assert.False(Active("SaveMe"));
             Assert.True(Active("GameOver"));

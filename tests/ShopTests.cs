@@ -68,6 +68,7 @@ namespace DorreMex.Tests
             Assert.Contains("social.example", Application.OpenedURLs[Application.OpenedURLs.Count - 1]);
             Assert.True(Profile.HasUnlockedObjectSkin("Like"));
             Assert.True(Profile.IsCurrentObjectSkin("Like"));
+            Assert.Equal("03 / 10", Find("ShopCount").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
@@ -100,6 +101,8 @@ namespace DorreMex.Tests
             Assert.Equal("DotsEnvironment(Clone)", Scene.Game.m_EnvironmentSkinTransform.GetChild(0).name);
             Assert.Equal(1, Scene.Game.m_EnvironmentSkinTransform.childCount);
             Assert.Equal(0.8f, Scene.Game.m_ObjectLeftMaterial.color.g, 0.01f);
+            Player.Back();
+            Assert.False(Find("NewEnvironmentLock").activeInHierarchy);
         }
 
         [Fact]

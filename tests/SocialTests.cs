@@ -66,8 +66,10 @@ namespace DorreMex.Tests
             Launch();
             StartRound();
             LoseRound();
+            Application.OpenedURLs.Clear();
             Player.Popup(0);
             Assert.False(Profile.ShouldAskToRate);
+            Assert.Equal("market://details?id=YOUR_PLAY_STORE_APP_ID", Assert.Single(Application.OpenedURLs));
             Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "ask_rate" && (string)e.Value["answer"] == "now");
 
             Launch();
@@ -155,19 +157,20 @@ namespace DorreMex.Tests
             Player.Wait(0.2f);
             Assert.Equal(12, PlayGamesPlatform.Scores[c_Leaderboard]);
             Assert.True(Profile.GameServicesEnabled);
+            Assert.Single(UnityEngine.Analytics.Analytics.Events, e => e.Key == "game_services_login");
 
             Saved(p => p.SetAndSaveBestScore(20));
             Launch();
             Assert.Equal(20, PlayGamesPlatform.Scores[c_Leaderboard]);
 
+            StartRound();
             for (int i = 0; i < 21; i++)
             {
                 Scene.Game.Success();
             }
-            StartRound();
-            SortNext();
             LoseRound();
-            Assert.Single(PlayGamesPlatform.Scores);
+            Assert.Equal(Find("BestOnlyScore").GetComponent<UnityEngine.UI.Text>().text, PlayGamesPlatform.Scores[c_Leaderboard].ToString());
+            Assert.True(PlayGamesPlatform.Scores[c_Leaderboard] > 20);
         }
     }
 }

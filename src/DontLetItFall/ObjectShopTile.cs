@@ -75,6 +75,7 @@ namespace DorreMex.DontLetItFall
                 m_Owner.SpawnUnlockParticles(transform.position);
 
                 profile.UnlockObjectSkin(m_LinkedSkin.Name);
+                m_Owner.RefreshUnlockCosmetics();
                 Select();
                 RefreshSkin();
             }

@@ -217,6 +217,7 @@ namespace DorreMex.DontLetItFall
         public void SaveCurrencyStatus()
         {
             m_SoftCurrency.Save();
+            m_SoftCurrencyLifetime.Save();
         }
 
         public bool HasUnlockedObjectSkin(string skinName)

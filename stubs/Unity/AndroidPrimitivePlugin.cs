@@ -1,7 +1,8 @@
 // Stand-in for the maker's Android plugin com.dorremex.androidprimitive.AndroidPrimitive (the
 // device), reached through AndroidJavaClass. Popups print their dialog and stay open until the host
-// presses a button, which sends AP_PopupCallback with the button's index to the named object. The
-// share sheet prints its text and file. Notifications are kept with their delay.
+// presses a button, which sends AP_PopupCallback with the button's index to the named object; the
+// rate popup's first button also opens the app's store page. The share sheet prints its text and
+// file. Notifications are kept with their delay.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -45,6 +46,10 @@ namespace com.dorremex.androidprimitive
                 return false;
             }
             s_Instance.m_Popups.m_Open = null;
+            if (index == 0 && s_Instance.m_Popups.m_RateAppID != null)
+            {
+                Application.OpenURL("market://details?id=" + s_Instance.m_Popups.m_RateAppID);
+            }
             GameObject target = GameObject.Find(s_Instance.m_GameObjectName);
             if (target != null)
             {
@@ -56,6 +61,7 @@ namespace com.dorremex.androidprimitive
         public class PopupsFeature
         {
             internal string[] m_Open;
+            internal string m_RateAppID;
 
             private void Open(string title, string message, params string[] buttons)
             {
@@ -67,12 +73,17 @@ namespace com.dorremex.androidprimitive
                 List<string> open = new List<string> { title, message };
                 open.AddRange(buttons);
                 m_Open = open.ToArray();
+                m_RateAppID = null;
             }
 
             public void DisplayOneButtonPopup(string title, string message, string button0) => Open(title, message, button0);
             public void DisplayTwoButtonPopup(string title, string message, string button0, string button1) => Open(title, message, button0, button1);
             public void DisplayThreeButtonPopup(string title, string message, string button0, string button1, string button2) => Open(title, message, button0, button1, button2);
-            public void DisplayRatePopup(string appID, string title, string message, string rated, string never, string later) => Open(title, message, rated, never, later);
+            public void DisplayRatePopup(string appID, string title, string message, string rated, string never, string later)
+            {
+                Open(title, message, rated, never, later);
+                m_RateAppID = appID;
+            }
             public void DisplayLoaderDialog(string title, string message) => Console.WriteLine("[loader] " + title + ": " + message);
             public void HideLoaderDialog() => Console.WriteLine("[loader] hidden");
         }

@@ -63,8 +63,6 @@ namespace DorreMex.Framework.NativeTools
             else
                 Authenticate(  ( bool success ) => 
                 {
-                    AuthCallback( success );
-
                     if( success )
                        ShowLeaderboards();
 
