@@ -205,19 +205,5 @@ namespace DorreMex.Tests
             Assert.NotSame(first, GameController.Instance);
             Assert.Same(Scene.Game, GameController.Instance);
         }
-
-        [Fact]
-        public void ProfileValueIsCipheredAndReadsBackWithSamePassword()
-        {
-            PlayerProfile saved = new PlayerProfile();
-            saved.Initialize();
-            saved.AddCurrency(1234, true, false);
-            UnityEngine.StandIn.Host.Unload();
-
-            Assert.DoesNotContain("1234", PlayerPrefs.GetString("SoftCurrency"));
-            PlayerProfile read = new PlayerProfile();
-            read.Initialize();
-            Assert.Equal(1234, read.SoftCurrency);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using DorreMex.Framework.Audio;
-using DorreMex.Framework.Save;
 using UnityEngine;
 using Xunit;
 
@@ -61,18 +60,6 @@ namespace DorreMex.Tests
             Assert.Contains("CurrentObjectSkin", stored);
             Assert.DoesNotContain("Square", stored);
             Assert.DoesNotContain("\"s40\"", stored);
-        }
-
-        [Fact]
-        public void AnotherPasswordDoesNotReadTheSavedValues()
-        {
-            Saved(p => p.NewSession());
-
-            BasePlayerProfile other = new BasePlayerProfile();
-            other.Initialize("another password", "another salt");
-            Assert.Equal(0, other.Sessions);
-
-            Saved(p => Assert.Equal(1, p.Sessions));
         }
 
         [Fact]

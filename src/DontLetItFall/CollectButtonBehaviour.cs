@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using DorreMex.Framework.PatternsAndStructures;
 using DorreMex.Framework.GUITools;
-using DorreMex.Framework.Extensions;
 using DorreMex.Framework.Analytics;
 using DorreMex.Framework.Localization;
 

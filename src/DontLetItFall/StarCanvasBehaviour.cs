@@ -6,7 +6,6 @@ using DorreMex.Framework.EditorTools;
 using DorreMex.Framework.PatternsAndStructures;
 using DorreMex.Framework.Audio;
 using DorreMex.Framework.GUITools;
-using DorreMex.Framework.Extensions;
    
 namespace DorreMex.DontLetItFall
 {

@@ -186,7 +186,6 @@ namespace Heyzap
         public static void SetDisplayListener(HZAdType.AdDisplayListener listener) => s_Ad.m_Listener = listener;
         public static void Fetch(string tag = "default") => s_Ad.Fetch(tag);
         public static bool IsAvailable() => s_Ad.m_Fetched;
-        public static bool IsAvailable(string tag) => s_Ad.m_Fetched;
 
         public static void ShowWithOptions(HZIncentivizedShowOptions options)
         {

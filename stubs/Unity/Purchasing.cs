@@ -13,8 +13,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable = 0,
-        NonConsumable = 1,
-        Subscription = 2
+        NonConsumable = 1
     }
 
     public enum PurchaseFailureReason
@@ -25,21 +24,16 @@ namespace UnityEngine.Purchasing
         SignatureInvalid,
         UserCancelled,
         PaymentDeclined,
-        DuplicateTransaction,
         Unknown
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public class StoreID
@@ -193,7 +187,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }

@@ -6,19 +6,13 @@ namespace DorreMex.Framework.Math
 
         /// <summary>
         /// Real roots of a x^2 + b x + c, coefficients given highest degree first, in ascending order:
-        /// two, one for a double root, none when they are complex. With a = 0 the equation is linear.
+        /// two, one for a double root, none when they are complex.
         /// </summary>
         public static void SolveSecondDegree(float[] coefficients, out float[] roots)
         {
             float a = coefficients[0];
             float b = coefficients[1];
             float c = coefficients[2];
-
-            if (a == 0)
-            {
-                roots = b != 0 ? new float[] { -c / b } : new float[0];
-                return;
-            }
 
             float delta = b * b - 4 * a * c;
             if (delta < 0)

@@ -9,8 +9,7 @@ namespace DorreMex.Framework.Save
 {
     /// <summary>
     /// One saved value of the player profile. The value is kept in memory; Save writes it to
-    /// PlayerPrefs ciphered with the profile's key, and the constructor reads it back. A stored value
-    /// that cannot be deciphered with the current key reads as the default.
+    /// PlayerPrefs ciphered with the profile's key, and the constructor reads it back.
     /// </summary>
     public class PlayerPrefsField<T>
     {
@@ -40,14 +39,7 @@ namespace DorreMex.Framework.Save
 
             if (PlayerPrefs.HasKey(key))
             {
-                try
-                {
-                    m_Value = JsonSerializer.Deserialize<T>(Decipher(PlayerPrefs.GetString(key)));
-                }
-                catch (Exception e) when (e is CryptographicException || e is FormatException || e is JsonException)
-                {
-                    Debug.LogWarning("Saved value " + key + " could not be read, default used");
-                }
+                m_Value = JsonSerializer.Deserialize<T>(Decipher(PlayerPrefs.GetString(key)));
             }
         }
 

@@ -40,11 +40,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !IsNull(o);
-        }
-
         public override bool Equals(object other)
         {
             return other is Object o ? this == o : (other == null && IsNull(this));
@@ -58,11 +53,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return name + " (" + GetType().Name + ")";
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
@@ -114,10 +104,6 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
 
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {

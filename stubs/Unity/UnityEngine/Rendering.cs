@@ -58,7 +58,7 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                bounds = new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)),
+                bounds = new Bounds { size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0) },
                 name = texture != null ? texture.name : string.Empty
             };
         }

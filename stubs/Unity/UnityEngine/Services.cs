@@ -274,10 +274,6 @@ namespace UnityEngine
     {
         public RuntimeInitializeLoadType loadType { get; }
 
-        public RuntimeInitializeOnLoadMethodAttribute() : this(RuntimeInitializeLoadType.AfterSceneLoad)
-        {
-        }
-
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
         {
             this.loadType = loadType;

@@ -84,7 +84,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public float fillAmount = 1f;
-        public Sprite sprite;
         public Sprite overrideSprite;
     }
 
