@@ -150,6 +150,11 @@ namespace DorreMex.Tests
                 balls.PoolTake();
             }
             Assert.Equal(20, balls.transform.childCount);
+            for (int i = 0; i < 10; i++)
+            {
+                balls.PoolTake();
+            }
+            Assert.Equal(40, balls.transform.childCount);
 
             GameObject holder = new GameObject("Pool");
             holder.SetActive(false);
@@ -166,6 +171,10 @@ namespace DorreMex.Tests
             Assert.False(first.activeSelf);
             pool.HardClear();
             Assert.True(first == null);
+
+            pool.m_ExtensionMethod = ObjectPool.ExtensionMethod.Double;
+            pool.m_InitialCount = 0;
+            Assert.NotNull(pool.PoolTake());
         }
 
         [Fact]

@@ -206,6 +206,18 @@ namespace DorreMex.Tests
             // The pattern's end restores the regular delay.
             Player.Wait(0.7f);
             Assert.Equal(2, BallsInPlay());
+
+            // A pattern cut short by the game's end leaves the next round's schedule alone: its
+            // third spawn shortens the delay to 1.25 s.
+            Scene.SpawnZone.ShootPattern(0.3f, 30);
+            LoseRound();
+            StartRound();
+            for (int i = 0; i < 3; i++)
+            {
+                SortNext();
+            }
+            Player.Wait(0.9f);
+            Assert.Equal(1, BallsInPlay());
         }
 
         [Fact]

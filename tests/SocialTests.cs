@@ -29,6 +29,7 @@ namespace DorreMex.Tests
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
             Assert.Equal("I scored 1! Can you beat me? https://share.example/game", LastShare[1]);
             Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "share_intent");
+            Assert.Single(Scene.Game.GetComponent<AudioSource>().Played, p => p.Key.name == "Camera");
         }
 
         [Fact]
@@ -37,6 +38,8 @@ namespace DorreMex.Tests
             LaunchReturning(p => p.SetAndSaveBestScore(50));
             StartRound();
             LoseRound();
+            // A bigger snapshot shared earlier is replaced whole.
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "share.jpg"), new Texture2D(540, 960).EncodeToJPG());
 
             Player.Tap("ShareButton");
 

@@ -38,8 +38,14 @@ namespace DorreMex.DontLetItFall
 
         public void Trigger()
         {
+            if (!gameObject.activeSelf)
+            {
+                // Activating sends OnEnable, which triggers again once the object is active.
+                gameObject.SetActive(true);
+                return;
+            }
+
             SoundManager.Instance.PlayOneShotFX(m_Sound);
-            gameObject.SetActive(true);
             // The pose is reset to the curve start before the screenshot, and the animation begins
             // only once the capture callback arrives.
             EvaluateCurvesAt(0);

@@ -88,6 +88,7 @@ namespace DorreMex.DontLetItFall
             m_SpawnIndex = 0;
             m_Clock = 0;
             m_SkipCount = 0;
+            m_PatternObjectCount = 0;
             m_SpawnXPosition = SpawnXPosition.Center;
             m_SpawnsBeforeRandomEvent = 0;
             m_NextRandomEvent = null;

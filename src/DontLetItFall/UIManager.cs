@@ -27,6 +27,7 @@ namespace DorreMex.DontLetItFall
 
         private bool m_ObjectSkinReady = false;
         private bool m_EnvironmentSkinReady = false;
+        private EnvironmentSkin m_EnvironmentSkin;
 
         /// <summary>
         /// Sets up the lobby and customization tiles before the star count is shown.
@@ -85,9 +86,15 @@ namespace DorreMex.DontLetItFall
         /// </summary>
         public void UpdateObjectSkins()
         {
+            bool environmentSkinWaiting = !m_ObjectSkinReady;
             m_ObjectSkinReady = true;
             if (m_ObjectSkinReady && m_EnvironmentSkinReady)
             {
+                if (environmentSkinWaiting)
+                {
+                    // An environment skin reported first is applied now, under the object skins.
+                    m_PanelBehaviour.UpdatePanelSkins(m_EnvironmentSkin);
+                }
                 m_PanelBehaviour.UpdateObjectSkins();
                 m_LobbyCanvasBehaviour.UpdateCustoButtonSkin();
             }
@@ -98,6 +105,7 @@ namespace DorreMex.DontLetItFall
         /// </summary>
         public void UpdateEnvironmentSkin(EnvironmentSkin skin)
         {
+            m_EnvironmentSkin = skin;
             m_EnvironmentSkinReady = true;
             if (m_ObjectSkinReady && m_EnvironmentSkinReady)
             {

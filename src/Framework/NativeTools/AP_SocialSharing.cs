@@ -24,7 +24,7 @@ namespace DorreMex.Framework.NativeTools
 
             // Encoded as JPG at Unity's default quality of 75; the texture must be readable.
             byte[] bytes = image.EncodeToJPG();
-            FileStream stream = File.OpenWrite( path );
+            FileStream stream = File.Create( path );
             BinaryWriter writer = new BinaryWriter( stream );
             writer.Write( bytes );
             // Closed before the path is handed to native code.

@@ -53,7 +53,10 @@ namespace DorreMex.Framework.PatternsAndStructures
                         break;
                     case ExtensionMethod.Double:
                     default:
-                        for (int i = 0; i < m_InitialCount; i++)
+                        // As many new objects as are taken, so the pool doubles; one for a pool
+                        // that held none.
+                        int addedCount = Mathf.Max(1, m_TakenObjects.Count);
+                        for (int i = 0; i < addedCount; i++)
                         {
                             AddToPool();
                         }

@@ -151,8 +151,8 @@ namespace DorreMex.Framework.NativeTools.Ads
 
         private void OnAdSkipped(string tag)
         {
-            string promoTitle = "Ad Failed to Show";
-            string promoText = "Ad Failed to Show";
+            string promoTitle = "Ad Skipped";
+            string promoText = "Ad Skipped";
             string action = "OK";
 
             if (LocalizationManager.IsCreated())
