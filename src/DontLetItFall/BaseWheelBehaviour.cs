@@ -224,9 +224,9 @@ namespace DorreMex.DontLetItFall
             public float GetRandomAngle(int segmentCount)
             {
                 const float padding = 0.2f;
-                float paddedSegmentAngle = 360f / segmentCount;
-                float min = (Index + 0 + padding) * paddedSegmentAngle;
-                float max = (Index + 1 - padding) * paddedSegmentAngle;
+                float segmentAngle = 360f / segmentCount;
+                float min = (Index + 0 + padding) * segmentAngle;
+                float max = (Index + 1 - padding) * segmentAngle;
                 return LehmerRandom.GlobalInstance.Range(min, max);
             }
         }

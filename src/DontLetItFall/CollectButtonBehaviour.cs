@@ -97,20 +97,20 @@ namespace DorreMex.DontLetItFall
             for (int i = 0; i < numberOfStars; i++)
             {
                 double nextStopPoint = spawnStep * (i + 1);
-                int startsNeededToSpawn;
+                int starsNeededToSpawn;
                 if (i < numberOfStars - 1)
                 {
-                    startsNeededToSpawn = (int) System.Math.Floor(nextStopPoint) - starSpawned;
+                    starsNeededToSpawn = (int) System.Math.Floor(nextStopPoint) - starSpawned;
                 }
                 else
                 {
-                    startsNeededToSpawn = (int) System.Math.Ceiling(nextStopPoint) - starSpawned;
+                    starsNeededToSpawn = (int) System.Math.Ceiling(nextStopPoint) - starSpawned;
                 }
 
-                starSpawned += startsNeededToSpawn;
+                starSpawned += starsNeededToSpawn;
 
                 // Stars leave 0.05 s apart, so 40 stars take about 2 s.
-                StartCoroutine(SpawnRewardedStarWithDelay(i * 0.05f, position, startsNeededToSpawn));
+                StartCoroutine(SpawnRewardedStarWithDelay(i * 0.05f, position, starsNeededToSpawn));
             }
         }
 

@@ -43,8 +43,8 @@ namespace DorreMex.DontLetItFall
         /// <summary>
         /// The first ball bobs by ±0.1 units over a 2-second cycle.
         /// </summary>
-        private const float m_Period = 2f;
-        private const float m_Amplitude = 0.1f;
+        private const float c_Period = 2f;
+        private const float c_Amplitude = 0.1f;
         private Sides m_Side;
         private CompleteObjectSkin m_Skin;
 
@@ -156,7 +156,7 @@ namespace DorreMex.DontLetItFall
         {
             if (m_IsFirstBall)
             {
-                transform.localPosition = m_StartPosition + new Vector3(0, Mathf.Sin(m_Clock / m_Period * Mathf.PI * 2) * m_Amplitude, 0);
+                transform.localPosition = m_StartPosition + new Vector3(0, Mathf.Sin(m_Clock / c_Period * Mathf.PI * 2) * c_Amplitude, 0);
                 m_Clock += Time.deltaTime;
             }
         }

@@ -106,7 +106,7 @@ namespace DorreMex.DontLetItFall
 
             // Side zones are 1.3 times the screen height so objects near the corners still hit
             // them.
-            float magicFactor = 1.3f;
+            float heightFactor = 1.3f;
             float wideness = SingletonMonoBehaviour<MainCamera>.Instance.GetHorizontalSize();
             float height = SingletonMonoBehaviour<MainCamera>.Instance.GetVerticalSize();
             float spriteWideness = spriteRenderer.sprite.bounds.size.x;
@@ -117,7 +117,7 @@ namespace DorreMex.DontLetItFall
                 case OutOfScreenPositionning.Left:
                     // The scale divides by the sprite size, so any sprite ends up 1 unit thick.
                     // For example, a 2-unit sprite gets a scale of 0.5.
-                    transform.localScale = new Vector3(c_DefaultThickness / spriteWideness, height * magicFactor / spriteHeight, 1);
+                    transform.localScale = new Vector3(c_DefaultThickness / spriteWideness, height * heightFactor / spriteHeight, 1);
                     break;
                 case OutOfScreenPositionning.Top:
                 case OutOfScreenPositionning.Bottom:

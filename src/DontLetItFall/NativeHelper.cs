@@ -123,18 +123,18 @@ namespace DorreMex.DontLetItFall
         {
             LocalizationManager manager = LocalizationManager.Instance;
 
-            bool firstScreenshot;
+            bool isBest;
 
             var stringTable = new System.Collections.Generic.Dictionary<string, string>()
             {
-                { "SCORE", GameController.Instance.GetLastScore(out firstScreenshot).ToString() },
+                { "SCORE", GameController.Instance.GetLastScore(out isBest).ToString() },
                 { "STOREURL", c_ShareURL}
             };
 
             Analytics.LogShareIntentScore();
 
             PrimitiveNative.Instance.SocialSharing.ShareImageWithCaption(manager.Localize(c_ShareTitleID), manager.Localize(c_ShareContentID, stringTable),
-                firstScreenshot == true ? m_Polaroid.GetLastScreenshot() : m_DefaultSharePicture
+                isBest == true ? m_Polaroid.GetLastScreenshot() : m_DefaultSharePicture
                 );
         }
 

@@ -81,22 +81,22 @@ namespace DorreMex.DontLetItFall
                 // Cumulative target after this star; taking the difference from what was already
                 // spawned keeps the total exact instead of accumulating rounding errors.
                 float stop = spawnStep * (i+1);
-                int startsNeededToSpawn;
+                int starsNeededToSpawn;
                 if(i < numberOfStars - 1)
                 {
-                    startsNeededToSpawn = Mathf.FloorToInt(stop) - starSpawned;
+                    starsNeededToSpawn = Mathf.FloorToInt(stop) - starSpawned;
 
                 }
                 else
                 {
                     // The last star rounds up so the values add back to amount, e.g. 10 over 3
                     // gives 3, 3, 4.
-                    startsNeededToSpawn = Mathf.CeilToInt(stop) - starSpawned;
+                    starsNeededToSpawn = Mathf.CeilToInt(stop) - starSpawned;
                 }
 
-                starSpawned += startsNeededToSpawn;
+                starSpawned += starsNeededToSpawn;
 
-                SpawnRewardedStar(position, 0, startsNeededToSpawn);
+                SpawnRewardedStar(position, 0, starsNeededToSpawn);
             }
         }
 
