@@ -251,7 +251,7 @@ namespace DorreMex.DontLetItFall
 
         private void OnTriggerEnter2D(Collider2D collision)
         {
-            if (collision.CompareTag("TutorialZone"))
+            if (collision.CompareTag(GameRules.TutorialZoneTag))
             {
                 if (!m_TutorialZoneTriggered)
                 {
@@ -264,7 +264,7 @@ namespace DorreMex.DontLetItFall
                 return;
             }
 
-            if (collision.CompareTag("HelperZone"))
+            if (collision.CompareTag(GameRules.TutorialHelperTag))
             {
                 if (!m_HelperZoneTriggered)
                 {
@@ -282,9 +282,9 @@ namespace DorreMex.DontLetItFall
                 collision.GetComponent<GameplayZone>().OK(m_Skin, transform.position.y);
                 SingletonMonoBehaviour<GameController>.Instance.Success();
             }
-            else if (collision.CompareTag("DeathZone") || collision.CompareTag(GameRules.GetOppositeZoneTag(tag)))
+            else if (collision.CompareTag(GameRules.DeathZoneTag) || collision.CompareTag(GameRules.GetOppositeZoneTag(tag)))
             {
-                if (collision.CompareTag("DeathZone"))
+                if (collision.CompareTag(GameRules.DeathZoneTag))
                 {
                     collision.GetComponent<GameplayZone>().NOK(m_Skin, transform.position.x);
                     SingletonMonoBehaviour<GameController>.Instance.StartCoroutine(SingletonMonoBehaviour<GameController>.Instance.Defeat(true, Sides.Left));

@@ -275,7 +275,7 @@ namespace DorreMex.DontLetItFall
         {
             // The helper zone is switched off once the score reaches 5, at the sixth success
             // (score 5 before the increment).
-            if (m_Score >= 5)
+            if (m_Score >= GameRules.c_MaxTutorialHelperCount)
             {
                 m_TutorialHelperZone.SetActive(false);
             }
@@ -311,7 +311,7 @@ namespace DorreMex.DontLetItFall
             // Save-me is offered at most once per game, only from score 25, and only when a
             // rewarded video is ready; otherwise the decision stays false and the game ends at
             // once.
-            if (!m_SaveMeUsed && m_Score >= 25 && Heyzap.HZIncentivizedAd.IsAvailable())
+            if (!m_SaveMeUsed && m_Score >= GameRules.c_SaveMeMinimumScore && Heyzap.HZIncentivizedAd.IsAvailable())
             {
                 m_UIBehaviour.StartSaveMe();
 

@@ -227,7 +227,7 @@ namespace DorreMex.DontLetItFall
         {
             if (success)
             {
-                SingletonMonoBehaviour<StarCanvasBehaviour>.Instance.SpawnBurst(1500, m_NoAdsLobbyButtonTransform.position);
+                SingletonMonoBehaviour<StarCanvasBehaviour>.Instance.SpawnBurst(GameIAPManager.c_IAP_NoAdsPackValue, m_NoAdsLobbyButtonTransform.position);
                 m_WatchOrNoAdsBehaviour.Swap(true);
             }
         }

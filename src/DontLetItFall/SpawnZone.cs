@@ -173,7 +173,7 @@ namespace DorreMex.DontLetItFall
                 side = (Sides)LehmerRandom.GlobalInstance.Range(0, 2);
             }
 
-            obj.Initialize(this, side, isStar, m_Gravity, m_TutorialMode && m_SpawnIndex < 2, m_TutorialMode && m_SpawnIndex <= 5);
+            obj.Initialize(this, side, isStar, m_Gravity, m_TutorialMode && m_SpawnIndex < 2, m_TutorialMode && m_SpawnIndex <= GameRules.c_MaxTutorialHelperCount);
             m_Objects.Add(obj);
             m_SortableObjects.Add(obj);
 
