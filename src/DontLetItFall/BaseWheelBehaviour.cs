@@ -50,7 +50,7 @@ namespace DorreMex.DontLetItFall
 
             int weightSum = 0;
             for (int i = 0; i < m_SegmentCount; i++) weightSum += m_Segments[i].Weight;
-            for (int i = 0; i < m_SegmentCount; i++) m_Probabilities[i] = (float)m_Segments[i].Weight / (float)weightSum;
+            for (int i = 0; i < m_SegmentCount; i++) m_Probabilities[i] = (float)m_Segments[i].Weight / weightSum;
         }
 
         public void RegisterCanvas(WheelCanvasBehaviour canvas)

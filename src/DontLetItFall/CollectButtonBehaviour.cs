@@ -92,7 +92,7 @@ namespace DorreMex.DontLetItFall
             // Must equal the number of flights spawned, or the buttons never turn back on.
             m_StarsLeft = numberOfStars;
 
-            double spawnStep = (double)amount / (double)numberOfStars;
+            double spawnStep = (double)amount / numberOfStars;
 
             for (int i = 0; i < numberOfStars; i++)
             {

@@ -106,7 +106,7 @@ namespace DorreMex.DontLetItFall
         {
             if (!m_BannerBehaviourReady)
             {
-                m_AdDeadZone = DorreMex.Framework.GUITools.iPhoneXActivator.IsiPhoneX() ? m_iP10_AdDeadZone : m_niP10_AdDeadZone;
+                m_AdDeadZone = iPhoneXActivator.IsiPhoneX() ? m_iP10_AdDeadZone : m_niP10_AdDeadZone;
 
                 m_OriginalScrollZoneSize = m_ScrollZone.sizeDelta;
                 m_BannerBehaviourReady = true;

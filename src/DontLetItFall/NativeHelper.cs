@@ -156,14 +156,8 @@ namespace DorreMex.DontLetItFall
                 LocalizationManager manager = LocalizationManager.Instance;
                 var popupsInstance = PrimitiveNative.Instance.Popups;
 
-                {
-                    string appID = "";
-
-                    appID = c_PlayStoreAppID;
-
-                    popupsInstance.ShowRatePopup(appID, manager.Localize(c_RateTitleID), manager.Localize(c_RateContentID), manager.Localize(c_RateYes)
-                        , RatedCallback, manager.Localize(c_RateNever), NotRatedCallback, manager.Localize(c_RateLater), LaterCallback);
-                }
+                popupsInstance.ShowRatePopup(c_PlayStoreAppID, manager.Localize(c_RateTitleID), manager.Localize(c_RateContentID), manager.Localize(c_RateYes)
+                    , RatedCallback, manager.Localize(c_RateNever), NotRatedCallback, manager.Localize(c_RateLater), LaterCallback);
             }
         }
 
@@ -172,7 +166,7 @@ namespace DorreMex.DontLetItFall
             PlayerProfile.GetInstance().HasRatedGame();
             Analytics.LogRateIntent();
 
-                    Application.OpenURL("market://details?id=" + c_PlayStoreAppID);
+            Application.OpenURL("market://details?id=" + c_PlayStoreAppID);
         }
 
         private void RatedCallback()

@@ -59,7 +59,7 @@ namespace DorreMex.DontLetItFall
 
         public static PlayerProfile GetInstance()
         {
-            return (PlayerProfile)DorreMex.Framework.Save.BasePlayerProfile.Instance;
+            return (PlayerProfile)Instance;
         }
 
         public int BestScore

@@ -72,7 +72,7 @@ namespace DorreMex.DontLetItFall
             // onto 5..20, so a big reward stays at a handful of stars each worth several points.
             int numberOfStars = amount.Remap(5, 100, 5, 20);
             // Average value per flying star, e.g. 50 stars over 12 flights gives about 4.17 each.
-            float spawnStep = (float)amount / (float)numberOfStars;
+            float spawnStep = (float)amount / numberOfStars;
 
             SoundManager.Instance.PlayOneShotFX(m_BurstSound);
             

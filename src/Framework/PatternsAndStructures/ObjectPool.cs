@@ -69,7 +69,7 @@ namespace DorreMex.Framework.PatternsAndStructures
 
             m_TakenObjects.Add(o);
 
-            return o.gameObject;
+            return o;
         }
 
         public void PoolReturn(GameObject o)
